@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Panel shown by GameRoot.ChangePanel through its GameObject name.
+/// </summary>
+public class helpPanel : View
+{
+}
