@@ -20,7 +20,7 @@ public class GameRoot : View
     public View[] panels;
     private Dictionary<string, View> panelsDic;
 
-    private GameManager gm;
+    public GameManager gm;
 
     
     
