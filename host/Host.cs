@@ -128,7 +128,7 @@ public static class Host
         return go ? go.GetComponent<GameManager>() : null;
     }
 
-    /// <summary>Errors and sounds since the last screen, the visible panels, and on the game scene
+    /// <summary>Errors since the last screen, the visible panels, the sounds, and on the game scene
     /// the texts, the board (row GY, then GX:value per cell) and the current piece.</summary>
     public static string Screen()
     {
@@ -138,7 +138,8 @@ public static class Host
         GameRoot root = GameRoot.instance;
         text.AppendLine("panels: " + string.Join(" ", root.panels.Where(p => p.gameObject.activeSelf).Select(p => p.name)));
         List<AudioClip> played = root.GameAs.played;
-        text.AppendLine("sounds: " + string.Join(" ", played.Skip(heard).Select(c => "Acs[" + c.name + "]")));
+        text.AppendLine("last sound: " + (played.Count > 0 ? "Acs[" + played.Last().name + "]" : "none")
+            + "  (since the last screen: " + string.Join(" ", played.Skip(heard).Select(c => "Acs[" + c.name + "]")) + ")");
         heard = played.Count;
         foreach (MoneyPanel money in root.panels.OfType<MoneyPanel>().Where(m => m.gameObject.activeSelf))
             text.AppendLine(money.name + " DaoShuBtn: " + money.DaoShuBtn.sprite?.name);
