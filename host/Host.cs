@@ -87,9 +87,9 @@ public static class Host
     static string Drag(int gx, int gy)
     {
         GameManager gm = Game();
-        if (!gm || !gm.spwanHex.img || gm.spwanHex.isMergeComplete) return NoPiece;
+        GameObject piece = CurrentPiece(gm);
+        if (!piece) return NoPiece;
         if (gy < 0 || gy >= gm.grid.Count || gx < 0 || gx >= gm.grid[gy].Count) return "no cell " + gx + " " + gy + " on the board; " + Usage;
-        GameObject piece = gm.spwanHex.img;
         Image tile = gm.BottomNumberGrid[0].NumImage;
         Rect size = tile.GetComponent<RectTransform>().rect;
         Vector2 from = piece.transform.position;
@@ -108,11 +108,11 @@ public static class Host
 
     static string Tap()
     {
-        GameManager gm = Game();
-        if (!gm || !gm.spwanHex.img || gm.spwanHex.isMergeComplete) return NoPiece;
-        Vector2 at = gm.spwanHex.img.transform.position;
-        Engine.Send(gm.spwanHex.img, EventTriggerType.PointerDown, at);
-        Engine.Send(gm.spwanHex.img, EventTriggerType.PointerUp, at);
+        GameObject piece = CurrentPiece(Game());
+        if (!piece) return NoPiece;
+        Vector2 at = piece.transform.position;
+        Engine.Send(piece, EventTriggerType.PointerDown, at);
+        Engine.Send(piece, EventTriggerType.PointerUp, at);
         return null;
     }
 
@@ -127,6 +127,9 @@ public static class Host
         GameObject go = GameObject.Find("GameManager");
         return go ? go.GetComponent<GameManager>() : null;
     }
+
+    /// <summary>The piece to move, or null while a merge runs.</summary>
+    static GameObject CurrentPiece(GameManager gm) => gm && !gm.spwanHex.isMergeComplete ? gm.spwanHex.img : null;
 
     /// <summary>Errors since the last screen, the visible panels, the sounds, and on the game scene
     /// the texts, the board (row GY, then GX:value per cell) and the current piece.</summary>
@@ -154,8 +157,8 @@ public static class Host
                     text.Append(("  " + gx + ":" + (gm.grid[gy][gx].GetNum() == 0 ? "." : gm.grid[gy][gx].GetNum().ToString())).PadRight(8));
                 text.AppendLine();
             }
-            bool ready = gm.spwanHex.img && !gm.spwanHex.isMergeComplete;
-            text.AppendLine(ready ? "piece: " + gm.spwanHex.img.name + "  " + string.Join(" ", gm.BottomNumberGrid.Select(t => t.NumValue + (t.mainMerge ? "*" : ""))) : "piece: none, a merge is running");
+            GameObject piece = CurrentPiece(gm);
+            text.AppendLine(piece ? "piece: " + piece.name + "  " + string.Join(" ", gm.BottomNumberGrid.Select(t => t.NumValue + (t.mainMerge ? "*" : ""))) : "piece: none, a merge is running");
         }
         return text.ToString();
     }

@@ -39,7 +39,6 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject g in objects.ToList()) Kill(g);
-            foreach (Object o in resources.Values) o.destroyed = true;
             objects.Clear(); loaded.Clear(); pendingDestroy.Clear(); coroutines.Clear(); tweens.Clear();
             resources.Clear(); prefabs.Clear(); scenes.Clear(); Log.Clear();
             frame = 0;
