@@ -18,10 +18,13 @@ static class Play
         return GameRoot.instance.gm;
     }
 
-    public static void Put(GameManager gm, int gx, int gy, int value)
+    public static void Put(GameManager gm, params (int gx, int gy, int value)[] cells)
     {
-        gm.grid[gy][gx].SetTipImage(value);
-        gm.grid[gy][gx].PutImageGrid();
+        foreach ((int gx, int gy, int value) in cells)
+        {
+            gm.grid[gy][gx].SetTipImage(value);
+            gm.grid[gy][gx].PutImageGrid();
+        }
     }
 
     public static int At(GameManager gm, int gx, int gy) => gm.grid[gy][gx].GetNum();
@@ -33,7 +36,7 @@ static class Play
     {
         for (int gy = 0; gy < gm.grid.Count; gy++)
             for (int gx = 0; gx < gm.grid[gy].Count; gx++)
-                if (!holes.Contains((gx, gy))) Put(gm, gx, gy, new[] { 2, 4, 8 }[(gx - Math.Min(gy, 3) - gy + 9) % 3]);
+                if (!holes.Contains((gx, gy))) Put(gm, (gx, gy, new[] { 2, 4, 8 }[(gx - Math.Min(gy, 3) - gy + 9) % 3]));
     }
 
     public static string[] Panels() => GameRoot.instance.panels.Where(p => p.gameObject.activeSelf).Select(p => p.name).ToArray();
@@ -78,7 +81,7 @@ public class JobTests
         GameObject second = gm.spwanHex.img;
         Assert.True(second);
 
-        Play.Put(gm, 3, 3, 2);
+        Play.Put(gm, (3, 3, 2));
         Host.Do("drag 3 3");
         Assert.Equal(2, Play.Cells(gm).Count(cell => cell.GetNum() != 0));
         Assert.Same(second, gm.spwanHex.img);
@@ -89,9 +92,7 @@ public class JobTests
     public void ThreeEqualValuesMergeIntoTheDroppedTileThenChain()
     {
         GameManager gm = Play.StartGame();
-        Play.Put(gm, 0, 0, 2);
-        Play.Put(gm, 1, 0, 2);
-        Play.Put(gm, 3, 0, 4);
+        Play.Put(gm, (0, 0, 2), (1, 0, 2), (3, 0, 4));
         gm.BottomNumberGrid[0].SetImage(2);
         Host.Do("drag 2 0");
         Assert.Equal(new[] { 0, 0, 8, 0 }, gm.grid[0].Select(cell => cell.GetNum()));
@@ -104,11 +105,7 @@ public class JobTests
     public void AMergeReaching2048ClearsTheCellAndScoresItsNeighbours()
     {
         GameManager gm = Play.StartGame();
-        Play.Put(gm, 0, 0, 1024);
-        Play.Put(gm, 1, 0, 1024);
-        Play.Put(gm, 3, 0, 8);
-        Play.Put(gm, 2, 1, 16);
-        Play.Put(gm, 3, 1, 32);
+        Play.Put(gm, (0, 0, 1024), (1, 0, 1024), (3, 0, 8), (2, 1, 16), (3, 1, 32));
         gm.BottomNumberGrid[0].SetImage(1024);
         Host.Do("drag 2 0");
         Assert.All(Play.Cells(gm), cell => Assert.Equal(0, cell.GetNum()));
@@ -158,8 +155,7 @@ public class JobTests
     public void The2048ItemOverACellClearsItAfterADrop()
     {
         GameManager gm = Play.StartGame();
-        Play.Put(gm, 2, 3, 2);
-        Play.Put(gm, 4, 3, 4);
+        Play.Put(gm, (2, 3, 2), (4, 3, 4));
         gm.item2048.transform.position = gm.grid[3][3].transform.position + new Vector3(75, 75, 0);
         gm.BottomNumberGrid[0].SetImage(8);
         Host.Do("drag 0 0");
@@ -211,7 +207,7 @@ public class JobTests
     {
         GameManager first = Play.StartGame();
         GameRoot root = GameRoot.instance;
-        Play.Put(first, 0, 0, 2);
+        Play.Put(first, (0, 0, 2));
         Host.Do("click BtnPause");
         Assert.Equal(new[] { "PausePanel" }, Play.Panels());
         Host.Do("click BtnRestart");
@@ -297,11 +293,7 @@ public class RuleTests
     public void EqualGroupStopsAtOtherValuesAndEmptyCells()
     {
         GameManager gm = Play.StartGame();
-        Play.Put(gm, 0, 0, 2);
-        Play.Put(gm, 1, 0, 2);
-        Play.Put(gm, 2, 0, 4);
-        Play.Put(gm, 3, 0, 2);
-        Play.Put(gm, 0, 2, 2);
+        Play.Put(gm, (0, 0, 2), (1, 0, 2), (2, 0, 4), (3, 0, 2), (0, 2, 2));
         var group = new List<BottomGrid>();
         gm.CheckEqualValue(new Vector2(0, 0), group);
         Assert.Equal(new[] { gm.grid[0][0], gm.grid[0][1] }, group);
@@ -322,14 +314,11 @@ public class RuleTests
     public void ClearNearbyRemovesTheCentreAloneWhenAnimatedElseScoresNeighbours()
     {
         GameManager gm = Play.StartGame();
-        Play.Put(gm, 3, 3, 8);
-        Play.Put(gm, 2, 3, 2);
-        Play.Put(gm, 4, 3, 4);
-        Play.Put(gm, 0, 0, 16);
+        Play.Put(gm, (3, 3, 8), (2, 3, 2), (4, 3, 4), (0, 0, 16));
         gm.ClearNearby(new Vector2(3, 3), true);
         Assert.Equal(new[] { 2, 0, 4 }, new[] { Play.At(gm, 2, 3), Play.At(gm, 3, 3), Play.At(gm, 4, 3) });
         Assert.Equal(0, gm.curScore);
-        Play.Put(gm, 3, 3, 8);
+        Play.Put(gm, (3, 3, 8));
         gm.ClearNearby(new Vector2(3, 3));
         Assert.Equal(new[] { gm.grid[0][0] }, Play.Cells(gm).Where(cell => cell.GetNum() != 0));
         Assert.Equal(2 + 4, gm.curScore);
