@@ -30,7 +30,7 @@ namespace UnityEngine
         internal static bool loading, buildingAsset;
         internal static int frame;
         internal static double time;
-        public const float FrameTime = 1 / 60f;
+        internal const float FrameTime = 1 / 60f;
 
         /// <summary>What the engine's console would show: exceptions thrown by the scripts.</summary>
         public static List<string> Log = new List<string>();
