@@ -150,8 +150,9 @@ public class BottomGrid : MonoBehaviour {
     }
     public void Remove()
     {
-        // Does nothing on an empty cell. Clearing mx/my ends any merge path at this cell.
-        if (isHaveNumberGrid()) return;
+        // Does nothing on a cell that never had a tile; a faded or hidden tile is still hidden and
+        // reset. Clearing mx/my ends any merge path at this cell.
+        if (numberGrid == null) return;
         mx = -1;
         my = -1;
         numberGrid.NumValue = 0;
@@ -186,7 +187,7 @@ public class BottomGrid : MonoBehaviour {
         float x = endPos.transform.position.x - transform.position.x;
         float y = endPos.transform.position.y - transform.position.y;
         float distance = Vector2.Distance(endPos.transform.position,transform.position);
-        // The distance is split into 40 steps, matching the coroutine stopping after count passes
+        // The distance is split into 40 steps, matching the coroutine stopping when count reaches
         // 40.
         var speed = distance / 40;
         // 40 steps × 0.025 fades the tile fully to alpha 0.
@@ -215,7 +216,7 @@ public class BottomGrid : MonoBehaviour {
         {
             // After the last step the tile is removed, the effect destroyed and the coroutine
             // stopped.
-            if (count > 40)
+            if (count >= 40)
             {
                 Remove();
                 Destroy(mergeAnima.gameObject);

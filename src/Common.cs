@@ -75,7 +75,7 @@ public class Common
         {
             if (valueArray.ContainsKey(k2))
             {
-                valueArray[k2].Sort((a,b)=> { return a.weight <= b.weight ? 0 : 1; });
+                valueArray[k2].Sort((a,b)=> { return a.weight.CompareTo(b.weight); });
                 k2 <<= 1;
             }
         }

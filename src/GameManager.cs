@@ -207,6 +207,7 @@ public class GameManager : MonoBehaviour
             ClearNearby(new Vector2(result.gx,result.gy),true);
             yield return new WaitForSeconds(0.2f);
             ClearNearby(new Vector2(result.gx,result.gy));
+            MergeTime = 0;
             ResetAllGrid();
         }
         else
@@ -457,9 +458,8 @@ public class GameManager : MonoBehaviour
         {
             return 0;
         }
-        // The index is (int)(r × n − 1) clamped to 0, so it stays in 0..n−1. With n = 4, any r
-        // below 0.5 gives 0.
-        int direction=(int) (Random.Range(0f, 1f) * allPutDirection.Count - 1);
+        // An index drawn evenly from 0..n−1 (the upper bound is exclusive).
+        int direction=Random.Range(0, allPutDirection.Count);
         direction = direction < 0 ? 0 : direction;
         return allPutDirection[direction].direction;
     }

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Counts down from 3 to 0, changing the sprite every 1.5 s; only at 0 does a tap close it. Each
-/// enable adds one more click listener.
+/// countdown first drops the click listener of the one before.
 /// </summary>
 public class MoneyPanel : View
 {
@@ -19,6 +19,8 @@ public class MoneyPanel : View
 
     public IEnumerator ClosePanel()
     {
+        EventTrigger trigger = DaoShuBtn.GetComponent<EventTrigger>();
+        if (trigger != null) trigger.triggers.Clear();
         int i = 3;
         DaoShuBtn.sprite=Resources.Load<Sprite>("Daoshu/"+i);
         while (i>0)

@@ -36,7 +36,7 @@ public class NumberGrid : MonoBehaviour
 
     public void ChangeAlpha(float num)
     {
-        NumImage.color = NumImage.color+new Color(NumImage.color.r, NumImage.color.g, NumImage.color.b, num);
+        NumImage.color = NumImage.color+new Color(0, 0, 0, num);
     }
     public void SetAlpha(float num)
     {

@@ -123,6 +123,10 @@ public class SpwanHex : MonoBehaviour
             gm.TestOverlap();
             gm.mainMerge.gameObject.SetActive(false);
         }
+        else
+        {
+            return;
+        }
         Vector3 globalMousePos;
         if (RectTransformUtility.ScreenPointToWorldPointInRectangle(rt,
                 data.currentInputModule.input.mousePosition, null, out globalMousePos))
@@ -134,7 +138,7 @@ public class SpwanHex : MonoBehaviour
 
     public void PutNumberDropEnd(BaseEventData data)
     {
-        if (isMergeComplete)
+        if (isMergeComplete || !isPressDrop)
         {
             return;
         }

@@ -80,8 +80,8 @@ public class WeightElement
 
     public WeightElement(int k = 0, int w = 0)
     {
-        // If either argument is 0, both fields stay 0.
-        if (k == 0 || w == 0) return;
+        // If the weight is 0, both fields stay 0; key 0 is a valid key.
+        if (w == 0) return;
         key = k;
         weight = w;
     }

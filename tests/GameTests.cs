@@ -9,7 +9,7 @@ using Xunit;
 
 static class Play
 {
-    /// <summary>Starts a game through the start panel. Seed 1 rolls a one-tile first piece, seed 2 a
+    /// <summary>Starts a game through the start panel. Seed 1 rolls a one-tile first piece, seed 6 a
     /// pair whose second tile lies upper right.</summary>
     public static GameManager StartGame(int seed = 1)
     {
@@ -61,7 +61,7 @@ public class JobTests
     [Fact]
     public void BoardHas37EmptyCellsAndAPieceRolledFromKeyZero()
     {
-        GameManager gm = Play.StartGame(2);
+        GameManager gm = Play.StartGame(6);
         Assert.Equal(new[] { 4, 5, 6, 7, 6, 5, 4 }, gm.grid.Select(row => row.Count));
         Assert.All(Play.Cells(gm), cell => Assert.Equal(0, cell.GetNum()));
         Assert.Equal(2, gm.BottomNumberGrid.Count);
@@ -121,7 +121,7 @@ public class JobTests
         Assert.Equal(single, gm.BottomNumberGrid[0].NumValue);
         Assert.True(gm.BottomNumberGrid[0].mainMerge);
 
-        gm = Play.StartGame(2);
+        gm = Play.StartGame(6);
         gm.BottomNumberGrid[0].SetImage(2);
         gm.BottomNumberGrid[1].SetImage(4);
         Host.Do("tap");
@@ -265,6 +265,8 @@ public class RuleTests
         Assert.Null(random.GetElementByRandomValue(-1));
         random.InitWeight(new List<int> { 2 }, new List<int> { 1, 1 });
         Assert.Equal(10, random.GetMaxRandomValue());
+        random.InitWeight(new List<int> { 0, 2 }, new List<int> { 3, 1 });
+        Assert.Equal(new[] { 0, 0, 0, 2 }, Enumerable.Range(0, 4).Select(v => random.GetElementByRandomValue(v).key));
     }
 
     [Fact]
