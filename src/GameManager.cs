@@ -460,7 +460,6 @@ public class GameManager : MonoBehaviour
         }
         // An index drawn evenly from 0..n−1 (the upper bound is exclusive).
         int direction=Random.Range(0, allPutDirection.Count);
-        direction = direction < 0 ? 0 : direction;
         return allPutDirection[direction].direction;
     }
     
