@@ -97,7 +97,7 @@ public class BottomGrid : MonoBehaviour {
         mx = (int)x;
         my = (int)y;
     }
-    public bool isHaveNumberGrid()
+    public bool isEmpty()
     {
         // True when the cell counts as empty: no tile, tile inactive, or tile alpha below 1
         // (mid-fade).
@@ -111,7 +111,7 @@ public class BottomGrid : MonoBehaviour {
     }
     public int GetNum()
     {
-        return isHaveNumberGrid() ? 0 : numberGrid.NumValue;
+        return isEmpty() ? 0 : numberGrid.NumValue;
     }
     public bool TestOverlap(Vector2 pos)
     {

@@ -44,17 +44,17 @@ public class Common
         // Splitting on '\r' and '\n' separately leaves empty entries for CRLF text; the Length > 1
         // check skips them.
         string[] lines = text.Split(new char[] { '\r', '\n' });
-        int num = 0;
+        int keyCount = 0;
         // The first line (header) and the last line are skipped. Column 0 is ignored; columns 1–3
         // are key, value and weight. int.Parse throws on non-numeric cells.
         for (int i = 1; i < lines.Length - 1; i++)
         {
-            string[] array2 = lines[i].Split(new char[] { ',' });
-            if (array2.Length > 1)
+            string[] cells = lines[i].Split(new char[] { ',' });
+            if (cells.Length > 1)
             {
-                int key = int.Parse(array2[1]);
-                int v = int.Parse(array2[2]);
-                int w = int.Parse(array2[3]);
+                int key = int.Parse(cells[1]);
+                int v = int.Parse(cells[2]);
+                int w = int.Parse(cells[3]);
                 if (valueArray.ContainsKey(key))
                 {
                     valueArray[key].Add(new RandomValueAndWeight(v,w));
@@ -64,19 +64,19 @@ public class Common
                     var l = new List<RandomValueAndWeight>();
                     l.Add(new RandomValueAndWeight(v, w));
                     valueArray.Add(key, l);
-                    num++;
+                    keyCount++;
                 }
             }
         }
-        // Visits keys 2, 4, 8… once per distinct key. If a power of two is absent, k2 stops
+        // Visits keys 2, 4, 8… once per distinct key. If a power of two is absent, sortKey stops
         // advancing and the remaining passes do nothing.
-        int k2 = 2;
-        for (int j = 0; j < num; j++)
+        int sortKey = 2;
+        for (int j = 0; j < keyCount; j++)
         {
-            if (valueArray.ContainsKey(k2))
+            if (valueArray.ContainsKey(sortKey))
             {
-                valueArray[k2].Sort((a,b)=> { return a.weight.CompareTo(b.weight); });
-                k2 <<= 1;
+                valueArray[sortKey].Sort((a,b)=> { return a.weight.CompareTo(b.weight); });
+                sortKey <<= 1;
             }
         }
     }

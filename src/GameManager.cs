@@ -32,10 +32,10 @@ public class GameManager : MonoBehaviour
     public Text itemchuizi_count;
     public Canvas canvas;
     public int[] itemCount = {0,3};
-    private int MergeTime;
+    private int mergeCount;
     public bool isNumberEqual;
     public List<BottomGrid> curOverlapGrid = new List<BottomGrid>();
-    private bool playerDir;
+    private bool isShrinking;
     private List<GridDirectionType> allPutDirection;
     private float rotSpeed = 6;
     private float rotAngle;
@@ -61,7 +61,7 @@ public class GameManager : MonoBehaviour
 
     private void Update()
     {
-        PlayerMainMergeAnimation();
+        PlayMainMergeAnimation();
     }
 
     private void InitHexMap()
@@ -147,20 +147,20 @@ public class GameManager : MonoBehaviour
         {
             // Counts the merges in the current chain to pick a rising sound, Acs[3] to Acs[7]. It
             // is reset when the chain ends.
-            MergeTime++;
-            if (MergeTime==1)
+            mergeCount++;
+            if (mergeCount==1)
             {
                 GameRoot.instance.ChangeAndPlayAs(GameRoot.instance.Acs[3]);
-            }else if (MergeTime==2)
+            }else if (mergeCount==2)
             {
                 GameRoot.instance.ChangeAndPlayAs(GameRoot.instance.Acs[4]);
-            }else if (MergeTime==3)
+            }else if (mergeCount==3)
             {
                 GameRoot.instance.ChangeAndPlayAs(GameRoot.instance.Acs[5]);
-            }else if (MergeTime==4)
+            }else if (mergeCount==4)
             {
                 GameRoot.instance.ChangeAndPlayAs(GameRoot.instance.Acs[6]);
-            }else if (MergeTime>4)
+            }else if (mergeCount>4)
             {
                 GameRoot.instance.ChangeAndPlayAs(GameRoot.instance.Acs[7]);
             }
@@ -177,9 +177,9 @@ public class GameManager : MonoBehaviour
         {
             // The chain is over: clear the state and spawn the next piece, then check for game
             // over.
-            MergeTime = 0;
+            mergeCount = 0;
             ResetAllGrid();
-            // True only when no cell passes isHaveNumberGrid(), the same test a drop needs.
+            // True only when no cell passes isEmpty(), the same test a drop needs.
             if (isGameOver())
             {
                 GameRoot.instance.ChangeAndPlayAs(GameRoot.instance.Acs[9]);
@@ -207,7 +207,7 @@ public class GameManager : MonoBehaviour
             ClearNearby(new Vector2(result.gx,result.gy),true);
             yield return new WaitForSeconds(0.2f);
             ClearNearby(new Vector2(result.gx,result.gy));
-            MergeTime = 0;
+            mergeCount = 0;
             ResetAllGrid();
         }
         else
@@ -325,7 +325,7 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Builds the next piece. Spawn weights come from the largest value on the board, and the shape
-    /// comes from the adjacent cells that pass isHaveNumberGrid().
+    /// comes from the adjacent cells that pass isEmpty().
     /// </summary>
     public void CreateBottomGrid()
     {
@@ -404,7 +404,7 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// Pulses the main-merge marker between scale 1 and about 1.1, at 0.1 per second.
     /// </summary>
-    public void PlayerMainMergeAnimation()
+    public void PlayMainMergeAnimation()
     {
         if (!mainMerge)
         {
@@ -412,19 +412,19 @@ public class GameManager : MonoBehaviour
         }
         if (mainMerge.gameObject.activeInHierarchy)
         {
-            if (mainMerge.transform.localScale.x > 1.1f && !playerDir)
+            if (mainMerge.transform.localScale.x > 1.1f && !isShrinking)
             {
-                playerDir = true;
+                isShrinking = true;
                 
-            }else if (mainMerge.transform.localScale.x <1 && playerDir)
+            }else if (mainMerge.transform.localScale.x <1 && isShrinking)
             {
-                playerDir = false;
+                isShrinking = false;
             }
 
-            if (playerDir==false)
+            if (isShrinking==false)
             {
                 mainMerge.transform.localScale+=Vector3.one*Time.deltaTime*0.1f;
-            }else if (playerDir==true)
+            }else if (isShrinking==true)
             {
                 mainMerge.transform.localScale-=Vector3.one*Time.deltaTime*0.1f;
             }
@@ -459,13 +459,13 @@ public class GameManager : MonoBehaviour
             return 0;
         }
         // An index drawn evenly from 0..n−1 (the upper bound is exclusive).
-        int direction=Random.Range(0, allPutDirection.Count);
-        return allPutDirection[direction].direction;
+        int index=Random.Range(0, allPutDirection.Count);
+        return allPutDirection[index].direction;
     }
     
     
     /// <summary>
-    /// Adds one entry per neighbour pair where both cells pass isHaveNumberGrid(). Repeated entries
+    /// Adds one entry per neighbour pair where both cells pass isEmpty(). Repeated entries
     /// weight the random pick in GetPutDirection.
     /// </summary>
     public List<GridDirectionType> isConnectNullGrid()
@@ -476,7 +476,7 @@ public class GameManager : MonoBehaviour
             for (int j = 0; j < grid[i].Count; j++)
             {
                 BottomGrid bg = grid[i][j];
-                if (bg.isHaveNumberGrid())
+                if (bg.isEmpty())
                 {
                     List<Vector2> nearBy = bg.GetNearbyPosition();
                     for (int k = 0; k < nearBy.Count; k++)
@@ -484,7 +484,7 @@ public class GameManager : MonoBehaviour
                         Vector2 pos = nearBy[k];
                         if ((int)pos.y >= 0 && (int)pos.y < grid.Count && (int)pos.x >= 0 && (int)pos.x < grid[(int)pos.y].Count) 
                         {
-                            if (grid[(int)pos.y][(int)pos.x].isHaveNumberGrid())
+                            if (grid[(int)pos.y][(int)pos.x].isEmpty())
                             {
                                 result.Add(new GridDirectionType(GetGridDirection(k)));
                             }
@@ -558,7 +558,7 @@ public class GameManager : MonoBehaviour
                 
                 if (bottomGrid.TestOverlap(pos))
                 {
-                    if (bottomGrid.isHaveNumberGrid() || !isCheckNumberGrid)
+                    if (bottomGrid.isEmpty() || !isCheckNumberGrid)
                     {
                         bottomGrid.SetTipImage(numGrid.NumValue);
                         result = bottomGrid;
@@ -713,7 +713,7 @@ public class GameManager : MonoBehaviour
         {
             for (int j = 0; j < grid[i].Count; j++)
             {
-                if (grid[i][j].isHaveNumberGrid())
+                if (grid[i][j].isEmpty())
                 {
                     return false;
                 }
@@ -739,17 +739,17 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks one random cell that fails isHaveNumberGrid() and puts a 2048 there. If it holds 2048,
+    /// Picks one random cell that fails isEmpty() and puts a 2048 there. If it holds 2048,
     /// a 2048 item is granted and its neighbours are cleared. At least one such cell must exist.
     /// </summary>
-    public void isRevive()
+    public void Revive()
     {
         List<Vector2> tempArray=new List<Vector2>();
         for (int i = 0; i < grid.Count; i++)
         {
             for (int j = 0; j < grid[i].Count; j++)
             {
-                if (!grid[i][j].isHaveNumberGrid())
+                if (!grid[i][j].isEmpty())
                 {
                     // Stored as (row, column), the reverse of the (x = column, y = row) used
                     // elsewhere, and read back the same way below.

@@ -33,14 +33,14 @@ public class WeightRandom
         {
             return;
         }
-        WeightElement fisrtElement = weightElements[0];
-        fisrtElement.SetThresholdLow(0);
-        fisrtElement.SetThresHoldHigh(fisrtElement.weight);
+        WeightElement firstElement = weightElements[0];
+        firstElement.SetThresholdLow(0);
+        firstElement.SetThresHoldHigh(firstElement.weight);
         for (int i = 1; i < weightElements.Count; i++)
         {
             WeightElement currentElement = weightElements[i];
             WeightElement preElement = weightElements[i-1];
-            currentElement.SetThresholdLow(preElement.thresHoldHight);
+            currentElement.SetThresholdLow(preElement.thresHoldHigh);
             currentElement.SetThresHoldHigh(currentElement.thresHoldLow + currentElement.weight);
         }
     }
@@ -51,7 +51,7 @@ public class WeightRandom
         {
             // A zero-weight element has an empty range and is never picked. A value outside [0,
             // max) returns null.
-            if(rv>=weightElements[i].thresHoldLow&&rv<weightElements[i].thresHoldHight)
+            if(rv>=weightElements[i].thresHoldLow&&rv<weightElements[i].thresHoldHigh)
             {
                 return weightElements[i];
             }
@@ -66,7 +66,7 @@ public class WeightRandom
             return 0;
         }
         // The exclusive upper bound, so random values should be drawn from [0, this).
-        return weightElements[weightElements.Count - 1].thresHoldHight;
+        return weightElements[weightElements.Count - 1].thresHoldHigh;
     }
 }
 
@@ -75,7 +75,7 @@ public class WeightElement
     public int key;
     public int weight;
     public int thresHoldLow;   // 最小阈值
-    public int thresHoldHight; // 最高阈值
+    public int thresHoldHigh; // 最高阈值
 
 
     public WeightElement(int k = 0, int w = 0)
@@ -93,12 +93,12 @@ public class WeightElement
 
     public void SetThresHoldHigh(int th)
     {
-        thresHoldHight = th;
+        thresHoldHigh = th;
     }
 
     public override string ToString()
     {
-        return string.Format("key:{0}, weight:{1}, low:{2}, height:{3}", key, weight, thresHoldLow, thresHoldHight);
+        return string.Format("key:{0}, weight:{1}, low:{2}, height:{3}", key, weight, thresHoldLow, thresHoldHigh);
     }
 }
 public class RandomValueAndWeight

@@ -8,7 +8,7 @@ public class relivePanel : View
 {
     public void ClickRelive()
     {
-        GameRoot.instance.gm.isRevive();
+        GameRoot.instance.gm.Revive();
         ChangeState(false);
     }
 }
