@@ -108,8 +108,6 @@ public class Common
         }
 
         // Each call adds a new entry, so repeated calls stack listeners for the same event.
-        UnityAction<BaseEventData> callAction = new UnityAction<BaseEventData>(action);
-
         //创建一个Trigger事件
         EventTrigger.Entry entry = new EventTrigger.Entry();
 
@@ -117,7 +115,7 @@ public class Common
         entry.eventID = eventID;
 
         //设置触发事件---函数入口
-        entry.callback.AddListener(callAction);
+        entry.callback.AddListener(action);
 
         //添加监听
         trigger.triggers.Add(entry);

@@ -45,7 +45,7 @@ public class GameManager : MonoBehaviour
     {
         // This must run in Awake, because Start already spawns a piece and that reads its spawn
         // weights from this config.
-        TextAsset textasset = Resources.Load("config/2048config") as TextAsset;
+        TextAsset textasset = Resources.Load<TextAsset>("config/2048config");
         Common.Instance.LoadConfig(textasset.text);
     }
 

@@ -145,10 +145,9 @@ public class SpwanHex : MonoBehaviour
 
         isPressDrop = false;
         img.transform.position = BottomGridPos.position;
-        float time = Time.time;
         gm.mainMerge.gameObject.SetActive(gm.isNumberEqual && gm.curOverlapGrid.Count != gm.BottomNumberGrid.Count);
         // A release within 0.15 s counts as a tap and turns the piece instead of dropping it.
-        if ((time - pressTime) <= 0.15f)
+        if ((Time.time - pressTime) <= 0.15f)
         {
             gm.OnDropAreaClick();
         }

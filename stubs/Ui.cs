@@ -49,8 +49,6 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object Load(string path) => Load<Object>(path);
-
         /// <summary>A registered prefab, a placeholder sprite, or a TextAsset from the file under
         /// the program's Resources folder with that path and any extension; null when none.</summary>
         public static T Load<T>(string path) where T : Object
