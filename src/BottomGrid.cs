@@ -68,7 +68,7 @@ public class BottomGrid : MonoBehaviour {
             numberGrid.SetAlpha(1f);
             
         }
-        numberGrid.transform.parent.localScale = new Vector3(1f, 1f, 1f);
+        numberGrid.transform.parent.localScale = Vector3.one;
         
     }
     public void AddGridNumber()

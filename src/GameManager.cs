@@ -183,7 +183,7 @@ public class GameManager : MonoBehaviour
             if (isGameOver())
             {
                 GameRoot.instance.ChangeAndPlayAs(GameRoot.instance.Acs[9]);
-                GameRoot.instance.ChangePanel("relivePanel");
+                GameRoot.instance.ChangePanel(Common.relivePanel);
             }
         }
     }

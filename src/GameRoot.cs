@@ -48,7 +48,7 @@ public class GameRoot : View
             panelsDic.Add(panels[i].name, panels[i]);
             panels[i].Init(this);
         }
-        ChangePanel("StartPanel");
+        ChangePanel(Common.StartPanel);
 
     }
 
@@ -82,7 +82,7 @@ public class GameRoot : View
     {
         ChangeAndPlayAs(Acs[2]);
         SceneManager.LoadScene(0);
-        ChangePanel("StartPanel");
+        ChangePanel(Common.StartPanel);
     }
     
     

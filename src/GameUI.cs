@@ -7,6 +7,6 @@ public class GameUI : View
 {
     public void ClickPauseBtn()
     {
-        GameRoot.instance.ChangePanel("PausePanel");
+        GameRoot.instance.ChangePanel(Common.PausePanel);
     }
 }
