@@ -44,7 +44,7 @@ static class Play
     public static string[] Sounds() => GameRoot.instance.GameAs.played.Select(clip => clip.name).ToArray();
 }
 
-public class JobTests
+public class GameplayTests
 {
     [Fact]
     public void StartLoadsTheGameScene()
