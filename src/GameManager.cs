@@ -343,7 +343,7 @@ public class GameManager : MonoBehaviour
         weightRandom.InitWeight(randomValue, randomWeight);
         
         int putNumber = GetPutNumber();
-        int _direction = GetPutDirection(putNumber);
+        int direction = GetPutDirection(putNumber);
         BottomNumberGrid=new List<NumberGrid>();
         isNumberEqual = false;
         
@@ -356,15 +356,15 @@ public class GameManager : MonoBehaviour
             result = 0;
         }else
         {
-            if (_direction == 0)
+            if (direction == 0)
             {
                 result = 2;
             }
-            else if (_direction == 2)
+            else if (direction == 2)
             {
                 result = 1;
             }
-            else if (_direction == 4)
+            else if (direction == 4)
             {
                 result = 3;
             }
@@ -434,7 +434,7 @@ public class GameManager : MonoBehaviour
     public int GetPutNumber()
     {
         // Cached for GetPutDirection, so this must run first.
-        allPutDirection=isConnectNullGrid();
+        allPutDirection=GetEmptyPairDirections();
         //GetPutNumber和GetPutDirection这两个函数作用是随机决定为盘面添加一个合并单元还是集中添加两个合并单元，
         //当没有互相连接的BottomGrid时只产生一个合并单元，
         //随机生成一个大于0的浮点数小于100转换为整数对4取余如果小于等于0就只生成一个合并单元，总的来说生成两个合并单元的概率只有75%，生成一个单元的概率为25%
@@ -468,7 +468,7 @@ public class GameManager : MonoBehaviour
     /// Adds one entry per neighbour pair where both cells pass isEmpty(). Repeated entries
     /// weight the random pick in GetPutDirection.
     /// </summary>
-    public List<GridDirectionType> isConnectNullGrid()
+    public List<GridDirectionType> GetEmptyPairDirections()
     {
         List<GridDirectionType> result = new List<GridDirectionType>();
         for (int i = 0; i < grid.Count; i++)
