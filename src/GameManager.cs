@@ -177,7 +177,6 @@ public class GameManager : MonoBehaviour
         {
             // The chain is over: clear the state and spawn the next piece, then check for game
             // over.
-            mergeCount = 0;
             ResetAllGrid();
             // True only when no cell passes isEmpty(), the same test a drop needs.
             if (isGameOver())
@@ -207,7 +206,6 @@ public class GameManager : MonoBehaviour
             ClearNearby(new Vector2(result.gx,result.gy),true);
             yield return new WaitForSeconds(0.2f);
             ClearNearby(new Vector2(result.gx,result.gy));
-            mergeCount = 0;
             ResetAllGrid();
         }
         else
@@ -216,11 +214,12 @@ public class GameManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// Ends a turn: clears merge flags and directions, keeps the tips on the cells just placed,
-    /// spawns the next piece and unlocks dragging.
+    /// Ends a turn: clears the chain count, merge flags and directions, keeps the tips on the cells
+    /// just placed, spawns the next piece and unlocks dragging.
     /// </summary>
     public void ResetAllGrid()
     {
+        mergeCount = 0;
         for (int i = 0; i < grid.Count; i++)
         {
             for (int j = 0; j < grid[i].Count; j++)
